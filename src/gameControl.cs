@@ -225,6 +225,7 @@ public class gameControl : MonoBehaviour {
 		textmodeGUI.transform.position = new Vector3(2, 2, 1);
 		cdown = 3;
 		txtZoom = "3";
+		tZoom = 0.1f;
 		// Negative start gives the 3-second countdown; cdown counts the "3","2","1" texts down in
 		// TextZoomUpdate.
 		stageTime = -3;
