@@ -131,8 +131,9 @@ public class gameData : MonoBehaviour {
 		recordedLevel = level;
 		secFPosns = new Vector3[secPosns.Length];
 		string file = recordingFile (level, name);
-		fName = !File.Exists (file) ? "NONE" : name == string.Empty ? "YOU" : name;
+		fName = "NONE";
 		if (File.Exists (file)) {
+			fName = name == string.Empty ? "YOU" : name;
 			string[] lines = File.ReadAllLines (file);
 			for (int i = 1; i < lines.Length; i++) {
 				secFPosns [i - 1] = parseVector (lines [i]);
