@@ -112,6 +112,12 @@ public class Scene {
 		return null;
 	}
 
+	// The mouse stands for the one touch: between taps it rests on the stick, if one is held.
+	void holdStick () {
+		Input.mouseHeld = stickHeldAt != null;
+		Input.mousePosition = stickHeldAt ?? Vector3.zero;
+	}
+
 	public void Do (string line) {
 		string[] w = line.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 		switch (w.FirstOrDefault ()) {
@@ -125,8 +131,7 @@ public class Scene {
 			Input.mouseDown = Input.mouseHeld = true;
 			Engine.Frame ();
 			Input.mouseDown = false;
-			Input.mouseHeld = stickHeldAt != null;
-			Input.mousePosition = stickHeldAt ?? p.Value;
+			holdStick ();
 			break;
 		case "key":
 			Input.axes [w [1]] = float.Parse (w [2]);
@@ -134,8 +139,7 @@ public class Scene {
 		case "stick":
 			Rect pad = buttons.Last ().GetScreenRect ();
 			stickHeldAt = w.Length < 3 ? null : new Vector3 (pad.center.x + float.Parse (w [1]) * 79, pad.center.y + float.Parse (w [2]) * 79);
-			Input.mouseHeld = stickHeldAt != null;
-			Input.mousePosition = stickHeldAt ?? Vector3.zero;
+			holdStick ();
 			break;
 		case "tilt":
 			Input.acceleration = new Vector3 (float.Parse (w [1]), -1, 0);
