@@ -249,6 +249,8 @@ public class PlayerCar : MonoBehaviour {
 			rigidbody.AddForceAtPosition(FrontRightWheel.transform.up * antiRollForce, FrontRightWheel.transform.position);
 		}
 
+		travelL = 1;
+		travelR = 1;
 		groundedRL = RearLeftWheel.GetGroundHit(out hit);
 		if (groundedRL) {
 			travelL = (-RearLeftWheel.transform.InverseTransformPoint(hit.point).y - RearLeftWheel.radius) / RearLeftWheel.suspensionDistance;
