@@ -123,17 +123,17 @@ public class gameControl : MonoBehaviour {
 				} else if (playTrigger.name.StartsWith ("W")) {
 					// Checkpoint names are "W" followed by an integer; a name that does not parse
 					// throws here.
-					int watpoint = int.Parse(playTrigger.name.Substring(1));
-					Debug.Log("WAY:"+watpoint);
+					int waypoint = int.Parse(playTrigger.name.Substring(1));
+					Debug.Log("WAY:"+waypoint);
 					// Skipping more than three checkpoints costs 5s per step from the last one,
 					// e.g. last 2, reached 7 gives +25s.
-					if (watpoint > lastwaypoint+3) {
-						float penalty = (watpoint - lastwaypoint)*5;
+					if (waypoint > lastwaypoint+3) {
+						float penalty = (waypoint - lastwaypoint)*5;
 						stageTime += penalty;
 						txtZoom = "PENALTY +"+penalty.ToString("00")+"s";
 						tZoom = 0.1f;
 					}
-					lastwaypoint = watpoint;
+					lastwaypoint = waypoint;
 				}
 				// The compass turns toward the next checkpoint at up to 2 radians per second, kept
 				// level with the compass itself.
