@@ -140,8 +140,8 @@ public class gameControl : MonoBehaviour {
 				if (gameData.waypoints [lastwaypoint + 1]) {
 					Vector3 targetpos = gameData.waypoints [lastwaypoint + 1].transform.position;
 					targetpos.y = compass.transform.position.y;
-					Vector3 curpos = targetpos - compass.transform.position;
-					Vector3 newDir = Vector3.RotateTowards (compass.transform.forward, curpos, Time.deltaTime * 2f, 0f);
+					Vector3 targetDir = targetpos - compass.transform.position;
+					Vector3 newDir = Vector3.RotateTowards (compass.transform.forward, targetDir, Time.deltaTime * 2f, 0f);
 					compass.transform.rotation = Quaternion.LookRotation (newDir);
 				}
 			}
