@@ -37,7 +37,6 @@ public class gameControl : MonoBehaviour {
 	private bool initialised;
 	private string txtZoom;
 	private int cdown;
-	private Color backupCol;
 
 	// Use this for initialization
 	void Start () {
