@@ -141,10 +141,10 @@ public class PlayerCar : MonoBehaviour {
 					tempRear = rearFactor / tempRearDiv;
 					frontFactor = 0.7f;
 					if (groundedRL) {
-						RearLeftWheel.motorTorque = EngineTorque*engineFactor * tempRear *GearRatio[CurrentGear] * inVal;;
+						RearLeftWheel.motorTorque = EngineTorque*engineFactor * tempRear *GearRatio[CurrentGear] * inVal;
 					}
 					if (groundedRR) {
-						RearRightWheel.motorTorque = EngineTorque*engineFactor * tempRear *GearRatio[CurrentGear] * inVal;;
+						RearRightWheel.motorTorque = EngineTorque*engineFactor * tempRear *GearRatio[CurrentGear] * inVal;
 					}
 				}
 			} 
