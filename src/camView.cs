@@ -20,7 +20,7 @@ public class camView : MonoBehaviour {
 		Vector3 backupPos = transform.position;
 		if (carChase) {
 			newpos = chaseObject.position;
-			newpos.y = trackObject.transform.position.y + yOffset;
+			newpos.y = trackObject.position.y + yOffset;
 			// Camera height never goes below 6.
 			if (newpos.y<6) {
 				newpos.y = 6;
